@@ -32,6 +32,7 @@ namespace CmdLineVersion
             }
 
             exeDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            Logger.ExeLocation = exeDir;
 
             string[] inputFiles = null;
             if (args.Length >= 2)
@@ -290,6 +291,17 @@ namespace CmdLineVersion
                 script.Name = name;
                 script.Description = comment;
                 script.ScriptVersion = scriptVersion;
+
+                foreach (Exception e in comp.Exceptions)
+                {
+                    XSE_ParseException pe = e as XSE_ParseException;
+                    Console.Error.WriteLine((pe != null ? "Line " + (pe.LineNumber + 1) + ": " : "") + e.Message);
+                }
+                if (comp.Exceptions.Count > 0)
+                {
+                    Console.Error.WriteLine("Could not compile '" + inputFile + "'.");
+                    return;
+                }
             }
             catch (Exception e)
             {

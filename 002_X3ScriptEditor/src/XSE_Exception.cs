@@ -39,3 +39,25 @@ namespace X3_Script_Editor
         }
     }
 }
+
+namespace X3_Script_Editor
+{
+    /// <summary>
+    /// A compile error on one line of a script; LineNumber is 0-based.
+    /// </summary>
+    public class XSE_ParseException : Exception
+    {
+        private int _lineNumber;
+
+        public XSE_ParseException(string message, int lineNumber)
+            : base(message)
+        {
+            _lineNumber = lineNumber;
+        }
+
+        public int LineNumber
+        {
+            get { return _lineNumber; }
+        }
+    }
+}
