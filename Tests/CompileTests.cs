@@ -32,14 +32,14 @@ limit|Var/Number|5|the upper limit
 $i = 0
 $x = ( $limit + 1 ) * 2
 while $i < $limit
- inc $i =
- if $i == 3
-  continue
- else if $i > 7 AND $x != -$limit
-  break
- else
-  $n = [THIS] -> get true amount of ware {Energy Cells} in cargo bay
- end
+inc $i =
+if $i == 3
+continue
+else if $i > 7 AND $x != -$limit
+break
+else
+$n = [THIS] -> get true amount of ware {Energy Cells} in cargo bay
+end
 end
 * $y = $i + 1
 = [THIS] -> fly to sector {Argon Prime}
@@ -93,8 +93,8 @@ return $res
 
         [Theory]
         [InlineData("X2", "$ok = [THIS] -> fly to sector {Red Light}\nskip if not $ok == [TRUE]\nwrite to player logbook [OWNER]\n", "65537")]
-        [InlineData("X3", "$n = [THIS] -> get true amount of ware {Argon Buster} in cargo bay\nwhile not $n > 2\n dec $n =\nend\n", "131075")]
-        [InlineData("X3AP", "$i = 2\ndo if $i > 1\n= [THIS] -> set command {SIGNAL_ATTACKED}\nif not [PLAYERSHIP] -> fly to sector {Home of Light}\n $i = -$i\nend\n", "do if")]
+        [InlineData("X3", "$n = [THIS] -> get true amount of ware {Argon Buster} in cargo bay\nwhile not $n > 2\ndec $n =\nend\n", "131075")]
+        [InlineData("X3AP", "$i = 2\ndo if $i > 1\n= [THIS] -> set command {SIGNAL_ATTACKED}\nif not [PLAYERSHIP] -> fly to sector {Home of Light}\n$i = -$i\nend\n", "do if")]
         public void EachGameRoundTripsItsOwnForms(string game, string body, string expected)
         {
             string dir = TestGame.NewFolder();

@@ -88,33 +88,17 @@ namespace X3_Script_Editor
         }
 
         /// <summary>
-        /// One line per command, indented by block. The inserted jumps have no text and are left
-        /// out; an empty command stays a single space, so no line is empty.
+        /// One line per command. The inserted jumps have no text and are left out; an empty
+        /// command stays a single space, so no line is empty.
         /// </summary>
         public ArrayList outputToText()
         {
             ArrayList lines = new ArrayList();
-            int depth = 0;
             foreach (ScriptCommand cmd in _commands)
             {
                 string s = cmd.outputToText();
-                if (s.Length == 0)
-                    continue;
-                if (s.Trim().Length == 0)
-                {
-                    lines.Add(s);
-                    continue;
-                }
-
-                string jump = "";
-                if (cmd.RetVar != null && (cmd.RetVar.Type == Parameter.ParamType.JumpPoint || cmd.RetVar.Type == Parameter.ParamType.JumpData))
-                    jump = cmd.RetVar.outputToText(_xdata).Trim();
-                bool closes = cmd.CommandCode == ScriptCommandHidden.CMD_END || cmd.CommandCode == ScriptCommandHidden.CMD_ELSE || jump.StartsWith("else");
-                if (closes && depth > 0)
-                    depth--;
-                lines.Add(new string(' ', depth) + s.Trim());
-                if (cmd.CommandCode == ScriptCommandHidden.CMD_ELSE || jump.StartsWith("else") || jump.StartsWith("if") || jump.StartsWith("while"))
-                    depth++;
+                if (s.Length > 0)
+                    lines.Add(s.Trim().Length > 0 ? s.Trim() : s);
             }
             return lines;
         }
