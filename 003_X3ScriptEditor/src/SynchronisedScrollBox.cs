@@ -60,8 +60,8 @@ namespace X3_Script_Editor
         }
 
         /// <summary>
-        /// Brings line p.y to the top: the caret goes to the end and then back to that line, and
-        /// the selection is put back as it was.
+        /// Brings line p.y to the top: the caret goes to the end and then back to that line. An
+        /// editable box gets its selection back, which Mono keeps in view.
         /// </summary>
         public void SetScrollBarPosition(Win32.Point p)
         {
@@ -77,7 +77,8 @@ namespace X3_Script_Editor
                 ScrollToCaret();
                 Select(GetFirstCharIndexFromLine(line) + Math.Max(0, p.x), 0);
                 ScrollToCaret();
-                Select(start, length);
+                if (!ReadOnly)
+                    Select(start, length);
             }
             finally
             {

@@ -1,0 +1,140 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using X3_Script_Editor;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The editor's main window on the sample game, as a user works with it.
+    /// </summary>
+    public class EditorTests
+    {
+        /// <summary>
+        /// An editor set to the sample game's X3TC folder, opened on copies of its scripts.
+        /// </summary>
+        internal static Editor Open(out string dir, params string[] scripts)
+        {
+            dir = TestGame.NewFolder();
+            Configuration.Get().Settings["X3TCDirectory"] = TestGame.GameDir;
+            Configuration.Get().Settings["X3TCScriptsDirectory"] = dir;
+            Configuration.Get().Settings["Game"] = "X3TC";
+            Configuration.Get().Settings["Language"] = "44";
+            Configuration.Get().Settings["CheckForScriptChanges"] = "False";
+            string[] files = new string[scripts.Length];
+            for (int i = 0; i < scripts.Length; i++)
+            {
+                files[i] = Path.Combine(dir, scripts[i]);
+                File.Copy(Path.Combine(TestGame.GameDir, "Scripts", scripts[i]), files[i]);
+            }
+            File.Copy(Path.Combine(TestGame.GameDir, "Scripts", "helper.xml"), Path.Combine(dir, "helper.xml"), true);
+            Editor editor = new Editor(files);
+            editor.Show();
+            Application.DoEvents();
+            return editor;
+        }
+
+        internal static object Field(object form, string name)
+        {
+            return form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        internal static void Call(object form, string method, object sender = null)
+        {
+            form.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { sender, EventArgs.Empty });
+        }
+
+        [Fact]
+        public void OpensAScriptHighlightedWithLineNumbersThatFollow()
+        {
+            string dir;
+            Editor editor = Open(out dir, "sample.xml");
+            ScriptPage page = editor.CurrentScript;
+
+            Assert.True(editor.XData.Initialised);
+            Assert.Equal("sample", page.ScriptName);
+            Assert.Contains("while $i < $limit\n inc $i =\n if $i == 3\n  continue", page.EditBox.Text);
+            page.EditBox.Select(page.EditBox.Text.IndexOf("$limit"), 1);
+            Assert.Equal(System.Drawing.Color.FromArgb(0, 255, 0), page.EditBox.SelectionColor);
+
+            page.EditBox.Text = string.Join("\n", new string[200]).Replace("\0", "") + page.EditBox.Text;
+            page.EditBox.Select(page.EditBox.GetFirstCharIndexFromLine(150), 0);
+            page.EditBox.ScrollToCaret();
+            Application.DoEvents();
+            Assert.True(page.EditBox.GetScrollBarPosition().y > 100);
+            Assert.Equal(page.EditBox.GetScrollBarPosition().y, page.LineNumbers.GetScrollBarPosition().y);
+            editor.Dispose();
+        }
+
+        [Fact]
+        public void SaveCompilesTheEditedTextWithItsArgument()
+        {
+            string dir;
+            Editor editor = Open(out dir, "sample.xml");
+            ScriptPage page = editor.CurrentScript;
+            page.EditBox.Text = page.EditBox.Text.Replace("write to player logbook 'in the sub'", "write to player logbook 'edited'");
+
+            ArgumentEditor arguments = new ArgumentEditor(editor);
+            ((TextBox)Field(arguments, "textName")).Text = "speed";
+            ((TextBox)Field(arguments, "textDesc")).Text = "how fast";
+            ((ComboBox)Field(arguments, "comboType")).Text = "Var/Number";
+            Call(arguments, "add");
+            string file = Path.Combine(dir, "sample.xml");
+            Assert.True(editor.SaveScript(page, file));
+
+            Assert.True(File.Exists(file + ".bak"));
+            Script saved = new Decompiler(editor.XData).decompile(file, GameMode.X3TC);
+            Assert.Equal("4", saved.ScriptVersion);
+            Assert.Equal("speed", (saved.Arguments[1] as ScriptArgument).Name);
+            Assert.Contains("write to player logbook 'edited'", saved.outputToText().Cast<string>());
+            Assert.Contains("speed (Var/Number) - how fast", ((ListBox)Field(editor, "listArguments")).Items[1].ToString());
+            editor.Dispose();
+        }
+
+        [Fact]
+        public void ErrorsAreListedAndTheirLinesRed()
+        {
+            string dir;
+            Editor editor = Open(out dir, "sample.xml");
+            ScriptPage page = editor.CurrentScript;
+            page.EditBox.Text = "$a = 1\nwiat 100 ms\nreturn $a";
+
+            Assert.False(editor.SaveScript(page, Path.Combine(dir, "broken.xml")));
+
+            Assert.Contains("Error on line 2: Unknown word in expression: wiat", editor.Results.Text);
+            page.EditBox.Select(page.EditBox.GetFirstCharIndexFromLine(1), 1);
+            Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0), page.EditBox.SelectionColor);
+            Assert.False(File.Exists(Path.Combine(dir, "broken.xml")));
+            editor.Dispose();
+        }
+
+        [Fact]
+        public void SettingsLanguageAndGameReloadTheData()
+        {
+            string dir;
+            Editor editor = Open(out dir);
+            XData english = editor.XData;
+            Assert.Equal("new script", editor.CurrentScript.ScriptName);
+
+            editor.ChangeLanguage(editor.Lang49, EventArgs.Empty);
+            Assert.True(editor.XData.Initialised, editor.Results.Text);
+            Assert.Equal("11:0", editor.XData.Wares.GetKey("Energiezellen"));
+            Assert.NotSame(english, editor.XData);
+
+            editor.ChangeLanguage(editor.Lang44, EventArgs.Empty);
+            editor.X3Directory = TestGame.GameDir;
+            Call(editor, "ClickGame", Field(editor, "menuX3"));
+            Assert.Equal(GameMode.X3, editor.XData.GameMode);
+            Assert.True(editor.XData.Initialised);
+            editor.MakeBackups = false;
+            editor.SaveSettings();
+            string saved = File.ReadAllText(Path.Combine(TestGame.BinDir, "X3ScriptEditor.cfg"));
+            Assert.Contains("MakeBackups=False", saved);
+            Assert.Contains("Game=X3\n", saved.Replace("\r", ""));
+            editor.Dispose();
+        }
+    }
+}
