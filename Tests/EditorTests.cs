@@ -24,6 +24,8 @@ namespace Tests
             Configuration.Get().Settings["Game"] = "X3TC";
             Configuration.Get().Settings["Language"] = "44";
             Configuration.Get().Settings["CheckForScriptChanges"] = "False";
+            foreach (string flag in new[] { "MakeBackups", "AutoIncrementVersion", "PostProcess", "IndentComments", "NoEmptyTabs" })
+                Configuration.Get().Settings[flag] = "True";
             string[] files = new string[scripts.Length];
             for (int i = 0; i < scripts.Length; i++)
             {

@@ -814,7 +814,7 @@ namespace X3_Script_Editor
                 if ((line == "end" || elseLine) && depth > 0)
                     depth--;
                 lines[i] = (line.Length > 0 && (IndentComments || !line.StartsWith("*")) ? new string(' ', depth) : "") + line;
-                if (elseLine || line.StartsWith("if ") || line.StartsWith("while "))
+                if (elseLine || line.StartsWith("if ") || line.StartsWith("while ") || line.StartsWith("for ") || line.StartsWith("foreach "))
                     depth++;
             }
             box.Text = string.Join("\n", lines);
@@ -1138,7 +1138,10 @@ namespace X3_Script_Editor
             }
             ScriptPage first = CurrentScript;
             ScriptPage second = scriptTabs.TabPages[(scriptTabs.SelectedIndex + 1) % scriptTabs.TabCount] as ScriptPage;
-            new Comparer(this, first.EditBox, second.EditBox, first, second).Show(this);
+            Comparer comparer = new Comparer(this, first.EditBox, second.EditBox, first, second);
+            comparer.Show(this);
+            // the marks made before the window shows do not survive it under Mono
+            comparer.Compare();
         }
 
         private void ClickConflicts(object sender, EventArgs e)

@@ -516,9 +516,9 @@ namespace X3_Script_Editor
 						{
 							while (true)
 							{
-								// RichTextBox.Find selects the match it returns, so writing
-								// SelectedText replaces that match. The loop runs until Find
-								// returns -1.
+								// The match RichTextBox.Find returns is selected (Mono's Find
+								// does not select it), so writing SelectedText replaces that
+								// match. The loop runs until Find returns -1.
 								RichTextBoxFinds ops = RichTextBoxFinds.None;
 								if (matchCase)
 									ops |= RichTextBoxFinds.MatchCase;
@@ -535,7 +535,7 @@ namespace X3_Script_Editor
 									// the end of the text.
 									if (index + textFind.Text.Length > editor.EditBox.Text.Length)
 										index = 0;
-									index = editor.EditBox.Find(textFind.Text, index + textFind.Text.Length, ops);
+									index = editor.EditBox.Find(textFind.Text, index, ops);
 								}
 								else
 								{
@@ -549,7 +549,10 @@ namespace X3_Script_Editor
 								else
 								{
 									numReplaced++;
+									editor.EditBox.Select(index, textFind.Text.Length);
 									editor.EditBox.SelectedText = textReplace.Text;
+									// the next search starts just past the replacement
+									index += searchUp ? 0 : textReplace.Text.Length;
 								}
 							}
 						}
@@ -589,7 +592,7 @@ namespace X3_Script_Editor
 										{
 											if (index + textFind.Text.Length > page.EditBox.Text.Length)
 												index = 0;
-											index = page.EditBox.Find(textFind.Text, index + textFind.Text.Length, ops);
+											index = page.EditBox.Find(textFind.Text, index, ops);
 										}
 										else
 										{
@@ -604,8 +607,10 @@ namespace X3_Script_Editor
 											// The replacement is written through editor.EditBox,
 											// so the page is selected first.
 											editor.ScriptTabs.SelectedTab = page;
+											editor.EditBox.Select(index, textFind.Text.Length);
 											editor.EditBox.SelectedText = textReplace.Text;
 											numReplaced++;
+											index += searchUp ? 0 : textReplace.Text.Length;
 										}
 									}
 								}

@@ -277,6 +277,9 @@ namespace X3_Script_Editor
 			for (int i = 0; i < EditBox.Lines.Length; i++)
 			{
 				string line = EditBox.Lines[i].Trim();
+				// a decompiled script gives the macro line back as a comment, "* - for ..."
+				if (System.Text.RegularExpressions.Regex.IsMatch(line, @"^\* - (foreach|for|dim)"))
+					line = "*-" + line.Substring(3);
 				if (line.StartsWith("*- foreach"))
 				{
 					results.Add(line.Substring(3));
