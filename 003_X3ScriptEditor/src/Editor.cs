@@ -735,7 +735,8 @@ namespace X3_Script_Editor
             page.EditBox.BackColor = colour("BackSE", Color.Black);
             page.EditBox.Font = ScriptingBox.currentFont;
             page.EditBox.UpdateFont();
-            page.LineNumbers.Font = ScriptingBox.currentFont;
+            // the box shows its text at the half-point size of its RTF, so the numbers use that too
+            page.LineNumbers.Font = new Font(ScriptingBox.currentFont.FontFamily, (float)Math.Round(ScriptingBox.currentFont.Size * 2) / 2);
             page.EditBox.UpdateText();
         }
         #endregion
