@@ -49,6 +49,33 @@ namespace Tests
             form.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { sender, EventArgs.Empty });
         }
 
+        /// <summary>
+        /// Runs an action that shows a modal form, and acts on that form once it is up.
+        /// </summary>
+        internal static void Modal(Action open, Func<Form, bool> isIt, Action<Form> act)
+        {
+            Timer timer = new Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms)
+                    if (form.Visible && isIt(form))
+                    {
+                        timer.Stop();
+                        act(form);
+                        return;
+                    }
+            };
+            timer.Start();
+            open();
+            timer.Dispose();
+        }
+
+        internal static bool IsMessageBox(Form form)
+        {
+            return form.GetType().Name.Contains("MessageBox");
+        }
+
         [Fact]
         public void OpensAScriptHighlightedWithLineNumbersThatFollow()
         {
@@ -106,10 +133,31 @@ namespace Tests
 
             Assert.False(editor.SaveScript(page, Path.Combine(dir, "broken.xml")));
 
-            Assert.Contains("Error on line 2: Unknown word in expression: wiat", editor.Results.Text);
+            Assert.Contains("Error on line 2: Unknown word in expression: wiat", ((RichTextBox)Field(editor, "results")).Text);
             page.EditBox.Select(page.EditBox.GetFirstCharIndexFromLine(1), 1);
             Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0), page.EditBox.SelectionColor);
             Assert.False(File.Exists(Path.Combine(dir, "broken.xml")));
+            editor.Dispose();
+        }
+
+        [Fact]
+        public void UnsavedOrChangedScriptsAsk()
+        {
+            string dir;
+            Editor editor = Open(out dir, "sample.xml");
+            ScriptPage page = editor.CurrentScript;
+            page.EditBox.AppendText("\n* more");
+            bool asked = false;
+            Modal(() => Assert.False(editor.CloseScript(page)), IsMessageBox, f => { asked = true; f.Close(); });
+            Assert.True(asked);
+            Assert.Equal(1, editor.ScriptTabs.TabCount);
+
+            editor.CheckForScriptChanges = true;
+            File.SetLastWriteTime(page.FileName, DateTime.Now.AddMinutes(1));
+            asked = false;
+            Modal(() => Call(editor, "CheckFiles"), IsMessageBox, f => { asked = true; f.Close(); });
+            Assert.True(asked);
+            page.Unsaved = false;
             editor.Dispose();
         }
 
@@ -122,7 +170,7 @@ namespace Tests
             Assert.Equal("new script", editor.CurrentScript.ScriptName);
 
             editor.ChangeLanguage(editor.Lang49, EventArgs.Empty);
-            Assert.True(editor.XData.Initialised, editor.Results.Text);
+            Assert.True(editor.XData.Initialised, ((RichTextBox)Field(editor, "results")).Text);
             Assert.Equal("11:0", editor.XData.Wares.GetKey("Energiezellen"));
             Assert.NotSame(english, editor.XData);
 

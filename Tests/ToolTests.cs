@@ -13,33 +13,6 @@ namespace Tests
     /// </summary>
     public class ToolTests
     {
-        /// <summary>
-        /// Runs an action that shows a modal form, and acts on that form once it is up.
-        /// </summary>
-        static void Modal(Action open, Func<Form, bool> isIt, Action<Form> act)
-        {
-            Timer timer = new Timer();
-            timer.Interval = 50;
-            timer.Tick += delegate
-            {
-                foreach (Form form in Application.OpenForms)
-                    if (form.Visible && isIt(form))
-                    {
-                        timer.Stop();
-                        act(form);
-                        return;
-                    }
-            };
-            timer.Start();
-            open();
-            timer.Dispose();
-        }
-
-        static bool IsMessageBox(Form form)
-        {
-            return form.GetType().Name.Contains("MessageBox");
-        }
-
         static T Shown<T>() where T : Form
         {
             foreach (Form form in Application.OpenForms)
@@ -182,7 +155,7 @@ namespace Tests
             page.ScriptName = "macro";
             page.EditBox.Text = "for $i = 0 to 5 inc 1\nwrite to player logbook $i\nend\nreturn null";
             string file = Path.Combine(dir, "macro.xml");
-            Assert.True(editor.SaveScript(page, file), editor.Results.Text);
+            Assert.True(editor.SaveScript(page, file), ((RichTextBox)Field(editor, "results")).Text);
 
             editor.LoadFiles(new[] { file });
             Assert.Equal("for $i = 0 to 5 inc 1\n write to player logbook $i\nend\nreturn null", editor.EditBox.Text.TrimEnd('\n'));

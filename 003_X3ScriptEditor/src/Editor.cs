@@ -83,6 +83,7 @@ namespace X3_Script_Editor
         private string _thisDirectory;
         private FindReplace _findReplace;
         private bool _showingPage;
+        private bool _closing;
 
         public string X2Directory, X3Directory, X3TCDirectory, X3APDirectory;
         public string X2ScriptsDirectory, X3ScriptsDirectory, X3TCScriptsDirectory, X3APScriptsDirectory;
@@ -519,10 +520,6 @@ namespace X3_Script_Editor
         {
             get { return CurrentScript == null ? null : CurrentScript.EditBox; }
         }
-        public RichTextBox Results
-        {
-            get { return results; }
-        }
         public bool SyntaxHighlighting
         {
             get { return _config.Settings["syntax highlighting"] == "True"; }
@@ -653,7 +650,6 @@ namespace X3_Script_Editor
 
         private void ClickOptions(object sender, EventArgs e)
         {
-            GameMode game = _gameMode;
             string language = _language, directory = GameDirectory, mod = ModFile;
             showOptions(false);
             if (_language != language || GameDirectory != directory || ModFile != mod)
@@ -684,7 +680,7 @@ namespace X3_Script_Editor
             _config.Settings["CheckForScriptChanges"] = CheckForScriptChanges.ToString();
             _config.Settings["IndentComments"] = IndentComments.ToString();
             _config.Settings["PostProcess"] = PostProcess.ToString();
-            _config.Settings["Game"] = ((int)_gameMode == 0 ? "X2" : (int)_gameMode == 1 ? "X3" : (int)_gameMode == 2 ? "X3TC" : "X3AP");
+            _config.Settings["Game"] = menuGame.MenuItems[(int)_gameMode].Text;
             _config.Settings["Language"] = _language;
             _config.Save();
         }
@@ -822,10 +818,10 @@ namespace X3_Script_Editor
         }
 
         /// <summary>
-        /// Compiles the script to the game's script XML: macros expanded first, errors listed and
-        /// their lines shown red, a backup of the old file kept when asked for.
+        /// Compiles the script with its macros expanded first; errors are listed and their lines
+        /// shown red, and then there is no script.
         /// </summary>
-        public bool SaveScript(ScriptPage page, string file)
+        private Script compile(ScriptPage page, string file)
         {
             Preprocessor preprocessor = new Preprocessor(this);
             preprocessor.PostProcess = PostProcess;
@@ -834,7 +830,7 @@ namespace X3_Script_Editor
             {
                 foreach (string error in preprocessor.Errors)
                     results.AppendText(error);
-                return false;
+                return null;
             }
 
             Compiler compiler = new Compiler(_xdata);
@@ -853,23 +849,36 @@ namespace X3_Script_Editor
             {
                 errorLines.Sort();
                 page.EditBox.Highlight(new ArrayList(errorLines.ConvertAll(n => n.ToString())));
-                return false;
+                return null;
             }
 
-            if (AutoIncrementVersion)
-            {
-                int version;
-                page.ScriptVersion = int.TryParse(page.ScriptVersion, out version) ? (version + 1).ToString() : "1";
-            }
+            if (preprocessor.PostProcess)
+                preprocessor.Postprocess(page.EditBox);
             script.Name = page.ScriptName;
             script.Description = page.Description;
             script.Command = page.ScriptCommand;
             script.ScriptVersion = page.ScriptVersion;
+            return script;
+        }
+
+        /// <summary>
+        /// Compiles the script to the game's script XML, raising its version and keeping a backup
+        /// of the old file when asked for.
+        /// </summary>
+        public bool SaveScript(ScriptPage page, string file)
+        {
+            Script script = compile(page, file);
+            if (script == null)
+                return false;
+            if (AutoIncrementVersion)
+            {
+                int version;
+                page.ScriptVersion = int.TryParse(page.ScriptVersion, out version) ? (version + 1).ToString() : "1";
+                script.ScriptVersion = page.ScriptVersion;
+            }
             if (MakeBackups && File.Exists(file))
                 File.Copy(file, file + ".bak", true);
             script.outputToXML(file, false);
-            if (preprocessor.PostProcess)
-                preprocessor.Postprocess(page.EditBox);
 
             page.FileName = file;
             page.Unsaved = false;
@@ -922,7 +931,7 @@ namespace X3_Script_Editor
             }
             page.Closed = true;
             scriptTabs.TabPages.Remove(page);
-            if (scriptTabs.TabCount == 0 && NoEmptyTabs)
+            if (scriptTabs.TabCount == 0 && NoEmptyTabs && !_closing)
                 NewScript();
             showPage();
             return true;
@@ -956,16 +965,10 @@ namespace X3_Script_Editor
 
         private void ClosingDown(object sender, FormClosingEventArgs e)
         {
-            NoEmptyTabs = false;
-            while (scriptTabs.TabCount > 0)
-            {
-                if (!CloseScript(scriptTabs.TabPages[0] as ScriptPage))
-                {
-                    e.Cancel = true;
-                    NoEmptyTabs = _config.Settings.ContainsKey("NoEmptyTabs") ? _config.Settings["NoEmptyTabs"] == "True" : true;
-                    return;
-                }
-            }
+            _closing = true;
+            while (scriptTabs.TabCount > 0 && !e.Cancel)
+                e.Cancel = !CloseScript(scriptTabs.TabPages[0] as ScriptPage);
+            _closing = false;
         }
 
         private void DragFiles(object sender, DragEventArgs e)
@@ -1158,19 +1161,11 @@ namespace X3_Script_Editor
             ScriptPage page = CurrentScript;
             if (page == null)
                 return;
-            string file = Path.Combine(Path.GetTempPath(), page.ScriptName + ".xml");
-            bool unsaved = page.Unsaved, increment = AutoIncrementVersion, backups = MakeBackups;
-            string version = page.ScriptVersion;
-            AutoIncrementVersion = MakeBackups = false;
-            string oldFile = page.FileName;
-            bool compiled = SaveScript(page, file);
-            AutoIncrementVersion = increment;
-            MakeBackups = backups;
-            page.FileName = oldFile;
-            page.ScriptVersion = version;
-            page.Unsaved = unsaved;
-            if (!compiled)
+            Script script = compile(page, page.FileName);
+            if (script == null)
                 return;
+            string file = Path.Combine(Path.GetTempPath(), page.ScriptName + ".xml");
+            script.outputToXML(file, false);
             Form view = new Form();
             view.Text = page.ScriptName + ".xml";
             view.Size = new Size(800, 600);

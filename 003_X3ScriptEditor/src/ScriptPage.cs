@@ -40,7 +40,7 @@ namespace X3_Script_Editor
         {
             if (_editBox.Updating)
                 return;
-            if (_editBox.Lines.Length + 1 >= 1000 && _editBox.Lines.Length + 1 >= _lineNumbers.Lines.Length)
+            if (_editBox.Lines.Length + 1 >= _lineNumbers.Lines.Length)
                 _lineNumbers.Renumber(_editBox.Lines.Length * 2);
             Unsaved = true;
         }
