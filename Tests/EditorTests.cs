@@ -141,6 +141,24 @@ namespace Tests
         }
 
         [Fact]
+        public void AsksForTheGameFolderFirst()
+        {
+            Configuration.Get().Settings["Game"] = "X3TC";
+            Configuration.Get().Settings["X3TCDirectory"] = "";
+            Editor editor = null;
+            Modal(() => editor = new Editor(new string[0]), f => f is Options, f =>
+            {
+                ((TextBox)Field(f, "textX3TCDirectory")).Text = TestGame.GameDir;
+                Call(f, "clickOK");
+            });
+
+            Assert.Equal(TestGame.GameDir, editor.X3TCDirectory);
+            Assert.True(editor.XData.Initialised);
+            Assert.Equal(TestGame.GameDir + "\\Scripts", Configuration.Get().Settings["X3TCScriptsDirectory"]);
+            editor.Dispose();
+        }
+
+        [Fact]
         public void UnsavedOrChangedScriptsAsk()
         {
             string dir;

@@ -1,5 +1,4 @@
 using System.Collections;
-using System.IO;
 using System.Text;
 using System.Xml;
 
@@ -11,8 +10,6 @@ namespace X3_Script_Editor
     /// </summary>
     public class Script
     {
-        private XData _xdata;
-        private GameMode _gameMode;
         private string _name = "";
         private string _command = "";
         private string _description = "";
@@ -26,8 +23,6 @@ namespace X3_Script_Editor
 
         public Script(XData xdata, GameMode game)
         {
-            _xdata = xdata;
-            _gameMode = game;
             // the engine version each game writes into its scripts
             switch (game)
             {
