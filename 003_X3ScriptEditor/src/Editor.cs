@@ -610,17 +610,18 @@ namespace X3_Script_Editor
             objectList.Items.AddRange(commands.ToArray());
         }
 
+        /// <summary>
+        /// The game menu lists the games in GameMode's order.
+        /// </summary>
         private void checkGameMenu()
         {
-            menuX2.Checked = _gameMode == GameMode.X2;
-            menuX3.Checked = _gameMode == GameMode.X3;
-            menuX3TC.Checked = _gameMode == GameMode.X3TC;
-            menuX3AP.Checked = _gameMode == GameMode.X3AP;
+            foreach (MenuItem item in menuGame.MenuItems)
+                item.Checked = item.Index == (int)_gameMode;
         }
 
         private void ClickGame(object sender, EventArgs e)
         {
-            _gameMode = sender == menuX2 ? GameMode.X2 : sender == menuX3 ? GameMode.X3 : sender == menuX3TC ? GameMode.X3TC : GameMode.X3AP;
+            _gameMode = (GameMode)((MenuItem)sender).Index;
             checkGameMenu();
             loadGameData();
             SaveSettings();
@@ -648,11 +649,15 @@ namespace X3_Script_Editor
             options.ShowDialog(this);
         }
 
+        /// <summary>
+        /// A language picked in Options loads the data at once (ChangeLanguage); new folders or
+        /// mod files load it when the dialog closes.
+        /// </summary>
         private void ClickOptions(object sender, EventArgs e)
         {
-            string language = _language, directory = GameDirectory, mod = ModFile;
+            string directory = GameDirectory, mod = ModFile;
             showOptions(false);
-            if (_language != language || GameDirectory != directory || ModFile != mod)
+            if (GameDirectory != directory || ModFile != mod)
                 loadGameData();
         }
 
