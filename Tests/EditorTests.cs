@@ -105,6 +105,7 @@ namespace Tests
             Editor editor = Open(out dir, "sample.xml");
             ScriptPage page = editor.CurrentScript;
             page.EditBox.Text = page.EditBox.Text.Replace("write to player logbook 'in the sub'", "write to player logbook 'edited'");
+            string edited = page.EditBox.Text;
 
             ArgumentEditor arguments = new ArgumentEditor(editor);
             ((TextBox)Field(arguments, "textName")).Text = "speed";
@@ -114,6 +115,10 @@ namespace Tests
             string file = Path.Combine(dir, "sample.xml");
             Assert.True(editor.SaveScript(page, file));
 
+            // shown again as after opening: indented and coloured
+            Assert.Equal(edited, page.EditBox.Text);
+            page.EditBox.Select(edited.IndexOf("$limit"), 1);
+            Assert.Equal(System.Drawing.Color.FromArgb(0, 255, 0), page.EditBox.SelectionColor);
             Assert.True(File.Exists(file + ".bak"));
             Script saved = new Decompiler(editor.XData).decompile(file, GameMode.X3TC);
             Assert.Equal("4", saved.ScriptVersion);
@@ -176,6 +181,87 @@ namespace Tests
             Modal(() => Call(editor, "CheckFiles"), IsMessageBox, f => { asked = true; f.Close(); });
             Assert.True(asked);
             page.Unsaved = false;
+            editor.Dispose();
+        }
+
+        /// <summary>
+        /// Closing the first tab shows the one after it; closing the last one while its text has
+        /// the focus leaves a new script.
+        /// </summary>
+        [Fact]
+        public void ClosingTabsLeavesOneShown()
+        {
+            string dir;
+            Editor editor = Open(out dir, "sample.xml", "helper.xml");
+            editor.ScriptTabs.SelectedIndex = 0;
+            try
+            {
+                Assert.True(editor.CloseScript(editor.CurrentScript));
+                ScriptPage page = editor.CurrentScript;
+                Assert.Equal("helper", page.ScriptName);
+                Assert.True(page.Visible);
+
+                editor.ActiveControl = page.EditBox;
+                Assert.True(editor.CloseScript(page));
+                Assert.Equal(1, editor.ScriptTabs.TabCount);
+                Assert.Equal("new script", editor.CurrentScript.ScriptName);
+            }
+            finally
+            {
+                editor.Dispose();
+            }
+        }
+
+        [Fact]
+        public void TheWindowTakesInputAgainAfterItsDialogsClose()
+        {
+            string dir;
+            Editor editor = Open(out dir, "sample.xml");
+            ListBox arguments = (ListBox)Field(editor, "listArguments");
+            Modal(() => Call(editor, "ClickAddArgument"), f => f is ArgumentEditor, f =>
+            {
+                ((TextBox)Field(f, "textName")).Text = "speed";
+                ((ComboBox)Field(f, "comboType")).Text = "Var/Number";
+                Call(f, "add");
+            });
+            Assert.True(editor.Enabled);
+
+            arguments.SelectedIndex = 1;
+            Modal(() => Call(editor, "EditArgument"), f => f is ArgumentEditor, f =>
+            {
+                ((TextBox)Field(f, "textName")).Text = "pace";
+                Call(f, "add");
+            });
+            Assert.True(editor.Enabled);
+            Assert.Equal("pace", (arguments.Items[1] as ScriptArgument).Name);
+
+            foreach (string button in new[] { "clickAccept", "clickCancel" })
+            {
+                Modal(() => Call(editor, "ClickAutoComplete", Field(editor, "menuAutoConstant")), f => f is AutoComplete, f => Call(f, button));
+                Assert.True(editor.Enabled, button);
+            }
+            editor.Dispose();
+        }
+
+        [Fact]
+        public void OpenedInTheShownWindowColouredAndEnterAddsALine()
+        {
+            string dir;
+            Editor editor = Open(out dir, "helper.xml");
+            File.Copy(Path.Combine(TestGame.GameDir, "Scripts", "sample.xml"), Path.Combine(dir, "sample.xml"));
+            editor.LoadFiles(new[] { Path.Combine(dir, "sample.xml") });
+            ScriptingBox box = editor.EditBox;
+            foreach (string word in new[] { "while", "$limit" })
+            {
+                box.Select(box.Text.IndexOf(word), 1);
+                Assert.Equal(word == "while" ? System.Drawing.Color.FromArgb(255, 255, 255) : System.Drawing.Color.FromArgb(0, 255, 0), box.SelectionColor);
+            }
+
+            int lines = box.Lines.Length;
+            box.Select(box.Text.TrimEnd('\n').Length, 0);
+            Message enter = Message.Create(box.Handle, 0x0102, (IntPtr)'\r', IntPtr.Zero);
+            typeof(RichTextBox).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { enter });
+            Assert.Equal(lines + 1, box.Lines.Length);
             editor.Dispose();
         }
 

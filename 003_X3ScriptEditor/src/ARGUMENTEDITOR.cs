@@ -282,9 +282,9 @@ namespace X3_Script_Editor
                 argument.TypeCode = _editor.XData.ParamTypes.GetKey(argType);
             }
 
-			// OK closes by disposing the form directly; both validation failures return first, so
-			// the dialog stays open for correction.
-			Dispose();
+			// OK closes the form; both validation failures return first, so the dialog stays open
+			// for correction.
+			Close();
 
 		}
 

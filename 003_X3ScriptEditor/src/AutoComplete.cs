@@ -226,13 +226,13 @@ namespace X3_Script_Editor
 				cmd = "[" + cmd + "]";
 			}
 			editor.AutoCompleteCallback(cmd);
-			// The dialog disposes itself after calling back, so it is single-use.
-			this.Dispose();
+			// The dialog closes itself after calling back.
+			this.Close();
 		}
 
 		private void clickCancel(object sender, EventArgs e)
 		{
-			this.Dispose();
+			this.Close();
 		}
 
 		private void select(object sender, EventArgs e)

@@ -748,11 +748,14 @@ namespace X3_Script_Editor
             return addPage(new ScriptPage(this, "new script"));
         }
 
+        /// <summary>
+        /// The page is shown first: a box that gets its window later loses its colours (OnShown).
+        /// </summary>
         private ScriptPage addPage(ScriptPage page)
         {
-            applyAppearance(page);
             scriptTabs.TabPages.Add(page);
             scriptTabs.SelectedTab = page;
+            applyAppearance(page);
             showPage();
             return page;
         }
@@ -858,7 +861,13 @@ namespace X3_Script_Editor
             }
 
             if (preprocessor.PostProcess)
+            {
+                // the macros come back as plain, unindented text, shown again as after opening
+                bool unsaved = page.Unsaved;
                 preprocessor.Postprocess(page.EditBox);
+                indent(page.EditBox);
+                page.Unsaved = unsaved;
+            }
             script.Name = page.ScriptName;
             script.Description = page.Description;
             script.Command = page.ScriptCommand;
@@ -935,7 +944,14 @@ namespace X3_Script_Editor
                 }
             }
             page.Closed = true;
+            // the focus would pass to the tab control while it has no tab to show (Mono)
+            if (page.Contains(ActiveControl))
+                ActiveControl = scriptTabs;
             scriptTabs.TabPages.Remove(page);
+            // Mono shows no page in the closed one's place until a tab is selected anew
+            int selected = scriptTabs.SelectedIndex;
+            scriptTabs.SelectedIndex = -1;
+            scriptTabs.SelectedIndex = selected;
             if (scriptTabs.TabCount == 0 && NoEmptyTabs && !_closing)
                 NewScript();
             showPage();
