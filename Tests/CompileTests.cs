@@ -1,4 +1,5 @@
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using X3_Script_Editor;
 using Xunit;
@@ -48,7 +49,7 @@ $r = random value from zero to 10 - 1
 gosub mysub
 goto label finish
 mysub:
-write to player logbook 'in the sub'
+write to player logbook 'in the sub & <back>'
 endsub
 finish:
 $res = [THIS] -> call script 'helper' : count=$i  target={Argon Prime}
@@ -74,11 +75,12 @@ return $res
         {
             string dir = TestGame.NewFolder();
             Compile(dir, "helper", Helper, "game=X3TC");
-            string printed = Compile(dir, "demo", Demo, "game=X3TC");
+            // a blank line is compiled too, and comes back holding a space
+            string printed = Compile(dir, "demo", Demo.Replace("gosub mysub\n", "gosub mysub\n\n"), "game=X3TC");
             Assert.Contains("Compiled '" + Path.Combine(dir, "demo.txt") + "' to '" + Path.Combine(dir, "demo.xml") + "' successfully!", printed);
 
             string xml = Path.Combine(dir, "demo.xml");
-            Assert.Equal(Demo, Decompile(xml, Path.Combine(dir, "back.txt"), "game=X3TC"));
+            Assert.Equal(Demo.Replace("gosub mysub\n", "gosub mysub\n \n"), Decompile(xml, Path.Combine(dir, "back.txt"), "game=X3TC"));
 
             // compiled again from the decompiled text, the code is the same
             Directory.CreateDirectory(Path.Combine(dir, "again"));
@@ -88,7 +90,13 @@ return $res
 
             string pck = Path.Combine(dir, "demo.pck");
             TestGame.WritePck(xml, pck);
-            Assert.Equal(Demo, Decompile(pck, Path.Combine(dir, "frompck.txt"), "game=X3TC"));
+            Assert.Equal(Demo.Replace("gosub mysub\n", "gosub mysub\n \n"), Decompile(pck, Path.Combine(dir, "frompck.txt"), "game=X3TC"));
+            // the decompiler let go of the .pck, and a longer one reads as a stream, a piece at a time
+            string body = string.Concat(Enumerable.Range(0, 400).Select(i => "$v" + i + " = " + i * 7919 + "\n"));
+            Compile(dir, "long", "NAME: long\nCMD:  \nDESC: \nVSN:  1\nARGS: 0\n---END-OF-METADATA---\n" + body + "return null\n", "game=X3TC");
+            TestGame.WritePck(Path.Combine(dir, "long.xml"), pck);
+            using (StreamReader reader = new StreamReader(new GZipStream(new PCKStream(pck, FileMode.Open), CompressionMode.Decompress)))
+                Assert.Equal(File.ReadAllText(Path.Combine(dir, "long.xml")), reader.ReadToEnd());
         }
 
         [Theory]
@@ -118,6 +126,9 @@ return $res
             // block structure is checked once every line has compiled
             printed = Compile(dir, "unbalanced", "NAME: unbalanced\nCMD:  \nDESC: \nVSN:  1\nARGS: 0\n---END-OF-METADATA---\n$a = 1\nend\n", "game=X3TC");
             Assert.Contains("Line 2: Error during jump finalising - 'end' detected with no corresponding while/if.", printed);
+
+            printed = Compile(dir, "unbalanced", "NAME: unbalanced\nCMD:  \nDESC: \nVSN:  1\nARGS: 0\n---END-OF-METADATA---\n$a = [PLAYER-SHIP] + 1\n", "game=X3TC");
+            Assert.Contains("Line 1: Unrecognised constant: [PLAYER-SHIP]", printed);
         }
 
         [Fact]
@@ -146,7 +157,17 @@ return $res
             File.WriteAllText(Path.Combine(dir, "a.txt"), "NAME: a\n" + head);
             File.WriteAllText(Path.Combine(dir, "b.txt"), "NAME: b\n" + head);
 
-            TestGame.RunCommandLine(TestGame.GameDir, Path.Combine(dir, "*.txt"), "game=x4");
+            // a relative pattern is looked for in the current folder
+            File.Copy(Path.Combine(TestGame.BinDir, "X3TCCommandParameters.xml"), Path.Combine(dir, "X3TCCommandParameters.xml"));
+            Directory.SetCurrentDirectory(dir);
+            try
+            {
+                TestGame.RunCommandLine(TestGame.GameDir, "*.txt", "game=x4");
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(TestGame.BinDir);
+            }
             Assert.True(File.Exists(Path.Combine(dir, "a.xml")) && File.Exists(Path.Combine(dir, "b.xml")));
 
             Assert.Contains("No input files provided!", TestGame.RunCommandLine(TestGame.GameDir, Path.Combine(dir, "*.pck")));

@@ -227,12 +227,14 @@ namespace Tests
             Assert.True(editor.Enabled);
 
             arguments.SelectedIndex = 1;
+            editor.CurrentScript.Unsaved = false;
             Modal(() => Call(editor, "EditArgument"), f => f is ArgumentEditor, f =>
             {
                 ((TextBox)Field(f, "textName")).Text = "pace";
                 Call(f, "add");
             });
             Assert.True(editor.Enabled);
+            Assert.True(editor.CurrentScript.Unsaved);
             Assert.Equal("pace", (arguments.Items[1] as ScriptArgument).Name);
 
             foreach (string button in new[] { "clickAccept", "clickCancel" })

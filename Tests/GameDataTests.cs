@@ -41,6 +41,30 @@ namespace Tests
         }
 
         [Fact]
+        public void StrayPageFilesCommentsAndWideLettersDoNotSpoilTheData()
+        {
+            string dir = TestGame.NewFolder();
+            Directory.CreateDirectory(Path.Combine(dir, "t"));
+            Directory.CreateDirectory(Path.Combine(dir, "types"));
+            foreach (string file in Directory.GetFiles(Path.Combine(TestGame.GameDir, "types")))
+                File.Copy(file, Path.Combine(dir, "types", Path.GetFileName(file)));
+            File.WriteAllText(Path.Combine(dir, "t", "440001.xml"), File.ReadAllText(Path.Combine(TestGame.GameDir, "t", "440001.xml"))
+                .Replace("<page id=\"2006\">", "<page id=\"2006\"><!-- object classes -->")
+                .Replace("<page id=\"352028\">", "<page id=\"352028\"><t id=\"150\">COMMAND_WING_HOLD</t>")
+                .Replace("Mosquito Missile", "Rachetă Țânțar"));
+            File.Copy(Path.Combine(TestGame.GameDir, "t", "447001.xml"), Path.Combine(dir, "t", "447001.xml"));
+            // an old copy beside the page files, which X3 does not read
+            File.WriteAllText(Path.Combine(dir, "t", "44-old.xml"), "<language id=\"44\"><page id=\"17\"><t id=\"1030\">Old Fly</t></page></language>");
+
+            XData data = new XData();
+            data.initialise(dir, "44", GameMode.X3, "");
+
+            Assert.True(data.Initialised);
+            Assert.Equal("10:0", data.Wares.GetKey("Rachetă Țânțar"));
+            Assert.Equal("Spacefly", data.ObjectNames["1030"]);
+        }
+
+        [Fact]
         public void MissingGameFolderOrTypesFileStopsLoading()
         {
             Assert.Throws<XSE_FileNotFoundException>(() => new XData().initialise("/no/such/game", "44", GameMode.X3, ""));

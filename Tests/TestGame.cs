@@ -63,9 +63,6 @@ namespace Tests
             {
                 Console.SetOut(oldOut);
                 Console.SetError(oldError);
-                // Compile leaves its reader for the collector to close
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
             }
             return output.ToString();
         }

@@ -43,26 +43,34 @@ namespace Tests
             Assert.Equal("$limit", box.SelectedText);
             Assert.Equal(box.Text.IndexOf("$limit", first + 1), box.SelectionStart);
 
-            box.Text = "abc x abc y abc";
-            find.Position = 0;
+            // Replace All goes once through the whole text, whatever the last search left, and
+            // down or up
             ((TextBox)Field(find, "textFind")).Text = "abc";
-            ((TextBox)Field(find, "textReplace")).Text = "Z";
-            Click(find, "ClickReplaceAll");
-            Assert.Equal("Z x Z y Z", box.Text);
+            ((TextBox)Field(find, "textReplace")).Text = "abcd";
+            foreach (bool up in new[] { false, true })
+            {
+                box.Text = "abc x abc y abc";
+                find.Position = 5;
+                ((CheckBox)Field(find, "checkSearchUp")).Checked = up;
+                Call(find, "ChangeSearchOptions", Field(find, "checkSearchUp"));
+                Modal(() => Click(find, "ClickReplaceAll"), IsMessageBox, f => f.Close());
+                Assert.Equal("abcd x abcd y abcd", box.Text);
+            }
+            ((CheckBox)Field(find, "checkSearchUp")).Checked = false;
+            Call(find, "ChangeSearchOptions", Field(find, "checkSearchUp"));
 
-            // in all open scripts
+            // in all open scripts, each from its start
             ((RadioButton)Field(find, "radioCurrent")).Checked = false;
             ((RadioButton)Field(find, "radioAll")).Checked = true;
             Call(find, "ChangeSearchScope");
-            ((TextBox)Field(find, "textFind")).Text = "$count";
-            ((TextBox)Field(find, "textReplace")).Text = "$number";
-            string said = null;
-            Modal(() => Click(find, "ClickReplaceAll"), IsMessageBox, f => { said = "shown"; f.Close(); });
-            Assert.Equal("shown", said);
-            Assert.Contains("return $number", (editor.ScriptTabs.TabPages[1] as ScriptPage).EditBox.Text);
-            Assert.DoesNotContain("$count", (editor.ScriptTabs.TabPages[1] as ScriptPage).EditBox.Text);
+            box.Text = "abc x abc y abc";
+            (editor.ScriptTabs.TabPages[1] as ScriptPage).EditBox.Text = "abc again abc";
+            find.Position = 5;
+            Modal(() => Click(find, "ClickReplaceAll"), IsMessageBox, f => f.Close());
+            Assert.Equal("abcd x abcd y abcd", (editor.ScriptTabs.TabPages[0] as ScriptPage).EditBox.Text);
+            Assert.Equal("abcd again abcd", (editor.ScriptTabs.TabPages[1] as ScriptPage).EditBox.Text);
 
-            said = null;
+            string said = null;
             ((TextBox)Field(find, "textFind")).Text = "nowhere";
             Modal(() => Click(find, "ClickFindNext"), IsMessageBox, f => { said = "shown"; f.Close(); });
             Assert.Equal("shown", said);
@@ -159,6 +167,12 @@ namespace Tests
 
             editor.LoadFiles(new[] { file });
             Assert.Equal("for $i = 0 to 5 inc 1\n write to player logbook $i\nend\nreturn null", editor.EditBox.Text.TrimEnd('\n'));
+
+            // a malformed macro is listed as an error
+            page = editor.CurrentScript;
+            page.EditBox.Text = "dim $b\nreturn null";
+            Assert.False(editor.SaveScript(page, file));
+            Assert.Contains("Preprocessor error - malformed array declaration on line 1", ((RichTextBox)Field(editor, "results")).Text);
             editor.Dispose();
         }
     }

@@ -38,9 +38,9 @@ namespace CmdLineVersion
             if (args.Length >= 2)
             {
                 // Path.Combine returns the second path unchanged when it is rooted, so an absolute
-                // input folder wins over exeDir; a relative one is resolved against the
-                // executable's folder, not the current directory.
-                String commandDir = Path.Combine(exeDir, Path.GetDirectoryName(args[1]));
+                // input folder wins; a relative one is resolved against the current directory, as
+                // a plain name is.
+                String commandDir = Path.Combine(Directory.GetCurrentDirectory(), Path.GetDirectoryName(args[1]));
 
                 String commandFileName = Path.GetFileName(args[1]);
                 Console.WriteLine("Using path: "+commandDir+"\\"+commandFileName);
@@ -237,11 +237,12 @@ namespace CmdLineVersion
             int argNo = 0;
             ArrayList scriptArguments = new ArrayList();
 
+            StreamReader fr = null;
             try
             {
                 Console.WriteLine("Loading " + inputFile);
 
-                StreamReader fr = new StreamReader(inputFile);
+                fr = new StreamReader(inputFile);
                 name = fr.ReadLine().Substring(6);
                 command = fr.ReadLine().Substring(6);
                 comment = fr.ReadLine().Substring(6);
@@ -263,9 +264,8 @@ namespace CmdLineVersion
                 fr.ReadLine();
 
                 string s = fr.ReadLine();
-                // Reading stops at end of file or at the first empty line, so nothing after a
-                // blank line is compiled.
-                while (s != null && s.Length > 0)
+                // Reading stops at end of file; a blank line is compiled as an empty line.
+                while (s != null)
                 {
                     textLines.Add(s);
                     s = fr.ReadLine();
@@ -275,6 +275,11 @@ namespace CmdLineVersion
             {
                 Console.Error.WriteLine("Error while loading '" + inputFile + "': " + e.Message);
                 return;
+            }
+            finally
+            {
+                if (fr != null)
+                    fr.Close();
             }
 
             Script script = null;

@@ -351,7 +351,7 @@ public class Compiler
                         ScriptCommand temp = whileStack.Pop() as ScriptCommand;
                         JumpPoint jmp2 = temp.RetVar as JumpPoint;
                         if (jmp2.JumpCommand == "while" || jmp2.JumpCommand == "while not")
-                            throw new XSE_ParseException("Error: 'while' found but expected an if/if not/else if.", lineNumber);
+                            throw new XSE_ParseException("Error: 'while' found but expected an if/if not/else if.", (cmd.LineNumber - adjustment - 1));
                         jmp2.JumpDestination = (adjustedLineCount);
                         jmpDest = (uint)(jmp2.JumpDestination << 8);
                         jmp2.JumpData |= jmpDest;
@@ -998,8 +998,8 @@ public class Compiler
                     cmd = parseCommand(commandKey, remainingLine, parameters);
                     cmd.RetVar = jmp;
                 } else if (_xdata.CommandKeys.ContainsKey(jumpCmd.ToLower()+commandKey.ToString())) {
-                    string cmdId = _xdata.CommandKeys[commandKey.ToString()];
-                    cmd = parseCommand(commandKey, remainingLine, parameters);
+                    string cmdId = _xdata.CommandKeys[jumpCmd.ToLower()+commandKey.ToString()];
+                    cmd = parseCommand(jumpCmd.ToLower()+commandKey.ToString(), remainingLine, parameters);
                     cmd.RetVar = jmp;
                 } else {
 				    // Not a known command, so the rest of the line is compiled as a conditional
@@ -1549,8 +1549,11 @@ public class Compiler
 			{
 				string value = t.Value.Substring(1, t.Value.Length-2);
 				
-				// Unlike parseParameters, a null id here is not rejected.
+				// As in parseParameters, unknown constant names fail at once.
 				string cid = _xdata.Constants.GetKey(value);
+
+				if (cid == null)
+					throw new XSE_ParseException("Unrecognised constant: " + t.Value, _lineNumber);
 
                 if (_gameTarget == GameMode.X2)
                     cid = ConvertX2Constants(cid);

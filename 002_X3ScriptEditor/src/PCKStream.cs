@@ -103,22 +103,24 @@ namespace X3_Script_Editor
 
         public override int Read(byte[] buffer, int offset, int count)
         {
-            // The offset indexes both the in-memory buffer and the destination array; Position is
-            // neither read nor moved. Past the end only the remaining bytes are copied and their
-            // count returned; an offset beyond the end returns 0.
-            if (offset < this.buffer.Length && offset + count > this.buffer.Length)
+            // Copies from Position into the destination at offset and moves Position past the
+            // copied bytes. Past the end only the remaining bytes are copied and their count
+            // returned; at or beyond the end 0 is returned.
+            if (position < this.buffer.Length && position + count > this.buffer.Length)
             {
-                int length = this.buffer.Length - offset;
-                for (int i = offset; i < this.buffer.Length; i += 1)
-                    buffer[i] = (this.buffer)[i];
+                int length = (int)(this.buffer.Length - position);
+                for (int i = 0; i < length; i += 1)
+                    buffer[offset + i] = (this.buffer)[position + i];
+                position += length;
                 return length;
             }
-            else if (offset > this.buffer.Length)
+            else if (position >= this.buffer.Length)
                 return 0;
             else
             {
-                for (int i = offset; i < offset + count; i += 1)
-                    buffer[i] = (this.buffer)[i];
+                for (int i = 0; i < count; i += 1)
+                    buffer[offset + i] = (this.buffer)[position + i];
+                position += count;
                 return count;
             }
         }
@@ -152,10 +154,20 @@ namespace X3_Script_Editor
 
         public override void Write(byte[] buffer, int offset, int count)
         {
-            // Bytes are XORed with the magic into the same indices; for gzip files magic is 0, so
-            // they go in unchanged. Indices past either array's end are dropped.
-            for (int i = offset; i < Math.Min(offset + count, Math.Min(this.buffer.Length, buffer.Length)); i += 1)
-                (this.buffer)[i] = (byte)(buffer[i] ^ magic);
+            // Bytes are XORed with the magic and written from Position on, which moves past them;
+            // for gzip files magic is 0, so they go in unchanged. Bytes past either array's end
+            // are dropped.
+            int length = (int)Math.Min(count, Math.Min(this.buffer.Length - position, buffer.Length - offset));
+            for (int i = 0; i < length; i += 1)
+                (this.buffer)[position + i] = (byte)(buffer[offset + i] ^ magic);
+            position += Math.Max(length, 0);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                fileStream.Close();
+            base.Dispose(disposing);
         }
     }
 }

@@ -26,8 +26,8 @@ namespace X3_Script_Editor
 		protected XData _xdata;
 
 		/// <summary>
-		/// Throws a parse exception only when the ID has no parameter entry and is not a known
-		/// command key.
+		/// A known command key is taken as its command's ID. Throws a parse exception when the ID
+		/// has no parameter entry.
 		/// </summary>
 		public ScriptCommand(string cmdID, int adjustedLineNumber, XData xdatabase)
 		{
@@ -40,7 +40,9 @@ namespace X3_Script_Editor
 			_interruptable = false;
 
 			_paramInfo = _xdata.CommandParams[_cmdID] as string[];
-			if(_paramInfo == null && _xdata.CommandKeys.ContainsKey(_cmdID) == false) {
+			if(_paramInfo == null && _xdata.CommandKeys.ContainsKey(_cmdID))
+				_paramInfo = _xdata.CommandParams[_cmdID = _xdata.CommandKeys[_cmdID]] as string[];
+			if(_paramInfo == null) {
 				throw new XSE_ParseException("Unknown command ID '" + _cmdID + "'", adjustedLineNumber);
 			}
 			_paramOrdering = calculateParameterOrdering();
@@ -366,7 +368,8 @@ namespace X3_Script_Editor
 			string s = _paramInfo[0];
 			ArrayList pstr = new ArrayList();
 			foreach(Parameter p in _params) {
-				string ps = p.outputToXMLText(_xdata);
+				// A string's text is escaped, as the expression command escapes its operands.
+				string ps = p.outputToXMLText(_xdata).Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
 
 				// Checks if the params should be formatted to look like return variables
 				if((Object)p == (Object)_retVar || p.Type == Parameter.ParamType.ReturnVariable) {

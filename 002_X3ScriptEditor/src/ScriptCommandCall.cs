@@ -190,11 +190,11 @@ namespace X3_Script_Editor
 					ScriptArgument sa = _formalParams[i] as ScriptArgument;
 					// The marked-up form labels arguments by Description, where plain text uses
 					// Name.
-					retStr = retStr + " " + sa.Description + "=</text><var>" + p.outputToText(_xdata) + "</var><text> ";
+					retStr = retStr + " " + sa.Description + "=</text><var>" + p.outputToText(_xdata).Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</var><text> ";
 				}
 				else
 				{
-					retStr = retStr + " arg" + i.ToString() + "=</text><var>" + p.outputToText(_xdata) + "</var><text> ";
+					retStr = retStr + " arg" + i.ToString() + "=</text><var>" + p.outputToText(_xdata).Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</var><text> ";
 				}
 			}
 			// Runs after substitution, so arrows inside substituted values are wrapped as well.

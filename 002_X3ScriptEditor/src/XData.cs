@@ -619,12 +619,14 @@ namespace X3_Script_Editor
 
             // object classes
             page = _languageXml.DocumentElement.SelectSingleNode("//page[@id='2006']");
-            // On the base page 2006, every child must carry an id attribute. The attribute is read
-            // before the null check, so a child without one (a comment or text node) throws.
+            // On the base page 2006, a child without an id attribute (a comment or text node) is
+            // skipped, as on the overlay pages.
             if (page != null)
             {
                 foreach (XmlNode textNode in page.ChildNodes)
                 {
+                    if (textNode.Attributes == null || textNode.Attributes["id"] == null)
+                        continue;
                     string textValue = removeXMLrefsFromString(textNode.InnerText);
                     // The ids listed here get " (object class)" added to their name, so they stay
                     // distinct from identical names in other lookups. The 352006 and 382006
@@ -1057,7 +1059,7 @@ namespace X3_Script_Editor
                     {
                         _scriptWingCommands[textNode.Attributes["id"].Value] = removeXMLrefsFromString(textNode.InnerText);
                         int x = int.Parse(textNode.Attributes["id"].Value);
-                        if (x < 200)
+                        if (x < 100)
                         {
                             _basicWingCommands[x] = removeXMLrefsFromString(textNode.InnerText);
                         }
@@ -1112,7 +1114,7 @@ namespace X3_Script_Editor
                     {
                         _scriptWingCommands[textNode.Attributes["id"].Value] = removeXMLrefsFromString(textNode.InnerText);
                         int x = int.Parse(textNode.Attributes["id"].Value);
-                        if (x < 200)
+                        if (x < 100)
                         {
                             _basicWingCommands[x] = removeXMLrefsFromString(textNode.InnerText);
                         }
@@ -1654,7 +1656,9 @@ namespace X3_Script_Editor
                             continue;
                         }
                     }
-                    for (int i = 0; i < fileName.Length; i++)
+                    // For X2 and X3, a name with any other character than a digit is skipped.
+                    bool skip = false;
+                    for (int i = 0; i < fileName.Length && !skip; i++)
                     {
                         char c = fileName[i];
                         
@@ -1662,7 +1666,7 @@ namespace X3_Script_Editor
                         {
                             if (c < '0' || c > '9')
                             {
-                                XVFS.XFS_FindNextFile();
+                                skip = true;
                                 continue;
                             }
                         }
@@ -1676,11 +1680,16 @@ namespace X3_Script_Editor
                                 {
                                     case '-':
                                     case 'L': continue;
-                                    default: XVFS.XFS_FindNextFile(); break;
+                                    default: skip = true; break;
                                 }
                             }
                         }
 
+                    }
+                    if (skip)
+                    {
+                        XVFS.XFS_FindNextFile();
+                        continue;
                     }
 
                     try
@@ -2766,7 +2775,7 @@ namespace X3_Script_Editor
 
         /// <summary>
         /// Drops everything before the first '&lt;', so leading bytes such as a byte order mark are
-        /// removed before parsing. It then removes characters whose low byte is 0x00 or 0x03. The
+        /// removed before parsing. It then removes the characters 0x00 and 0x03. The
         /// i-- makes the next pass recheck the position that just shifted left. An empty string
         /// throws on xml[0]; the exception is logged and the input is returned unchanged.
         /// </summary>
@@ -2783,7 +2792,7 @@ namespace X3_Script_Editor
                 // remove any stray 0x00 and 0x03 bytes
                 for (int i = 0; i < xml.Length; i++)
                 {
-                    byte b = (byte)xml[i];
+                    int b = xml[i];
                     if (b == 0x00)
                     {
                         xml = xml.Remove(i--, 1);

@@ -18,7 +18,7 @@ namespace X3_Script_Editor
         [DllImport("XFS.Dll", EntryPoint = "XFS_ReadFile")]
         public static extern int XFS_ReadFile(byte[] buffer, int bufferSize);
 
-        [DllImport("XFS.Dll", EntryPoint = "XFS_CloseFile")]
+        [DllImport("XFS.Dll", EntryPoint = "XFS_AppendCatalog")]
         public static extern int XFS_AppendCatalogue(string catName);
 
         [DllImport("XFS.Dll", EntryPoint = "XFS_FindFirstFile")]

@@ -268,9 +268,6 @@ namespace X3_Script_Editor
             if (adding)
             {
                 _editor.AddArgument(new ScriptArgument(argName, argType, outputstr, argDesc));
-                // Only the add path flags the script as unsaved; an edit changes the argument
-                // without setting Unsaved.
-                _editor.CurrentScript.Unsaved = true;
             }
             else
             {
@@ -281,6 +278,8 @@ namespace X3_Script_Editor
                 // name.
                 argument.TypeCode = _editor.XData.ParamTypes.GetKey(argType);
             }
+            // Both an added and an edited argument leave the script unsaved.
+            _editor.CurrentScript.Unsaved = true;
 
 			// OK closes the form; both validation failures return first, so the dialog stays open
 			// for correction.

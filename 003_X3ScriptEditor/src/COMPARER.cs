@@ -212,6 +212,7 @@ namespace X3_Script_Editor
         private void ClosingDown(object sender, FormClosingEventArgs e)
         {
             scrollTimer.Tick -= new EventHandler(OnTick);
+            scrollTimer.Dispose();
             // Edits made in the left box are returned to the caller's box as RTF, so formatting
             // and highlights go back too.
             original.Rtf = editBox1.Rtf;

@@ -491,10 +491,15 @@ namespace X3_Script_Editor
 
 		private void ClickReplace(object sender, EventArgs e)
 		{
-			// Replaces only when the selection equals the search text exactly (ordinal
-			// comparison). It then moves on to the next match either way.
-			if (editor.EditBox.SelectedText == textFind.Text && textFind.Text != "")
+			// Replaces only when the selection equals the search text (ignoring case unless Match
+			// case is on). It then moves on to the next match either way, searching down from
+			// just past the replacement.
+			if (string.Equals(editor.EditBox.SelectedText, textFind.Text, matchCase ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) && textFind.Text != "")
+			{
+				if (!searchUp)
+					index = editor.EditBox.SelectionStart + textReplace.Text.Length;
 				editor.EditBox.SelectedText = textReplace.Text;
+			}
 			ClickFindNext(sender, e);
 		}
 
@@ -514,11 +519,15 @@ namespace X3_Script_Editor
 					{
 						try
 						{
+							// The whole text is searched, from its start, or from its end when
+							// searching up.
+							index = searchUp ? editor.EditBox.Text.Length : 0;
 							while (true)
 							{
 								// The match RichTextBox.Find returns is selected (Mono's Find
 								// does not select it), so writing SelectedText replaces that
-								// match. The loop runs until Find returns -1.
+								// match. The loop runs once through the text, until Find returns
+								// -1.
 								RichTextBoxFinds ops = RichTextBoxFinds.None;
 								if (matchCase)
 									ops |= RichTextBoxFinds.MatchCase;
@@ -527,25 +536,23 @@ namespace X3_Script_Editor
 								if (searchUp)
 									ops |= RichTextBoxFinds.Reverse;
 
-								if (index < 0)
-									index = 0;
 								if (!searchUp)
 								{
-									// Wraps to the top when the next start offset would run past
-									// the end of the text.
+									// Stops when no match fits between the start offset and the
+									// end of the text.
 									if (index + textFind.Text.Length > editor.EditBox.Text.Length)
-										index = 0;
+										break;
 									index = editor.EditBox.Find(textFind.Text, index, ops);
 								}
 								else
 								{
 									if (index - textFind.Text.Length < 0)
-										index = editor.EditBox.Text.Length - 1;
-									index = editor.EditBox.Find(textFind.Text, index - textFind.Text.Length, ops);
+										break;
+									index = editor.EditBox.Find(textFind.Text, 0, index, ops);
 								}
 
 								if (index == -1)
-									return;
+									break;
 								else
 								{
 									numReplaced++;
@@ -576,6 +583,7 @@ namespace X3_Script_Editor
 								// ends the pass for that page only.
 								try
 								{
+									index = searchUp ? page.EditBox.Text.Length : 0;
 									while (true)
 									{
 										RichTextBoxFinds ops = RichTextBoxFinds.None;
@@ -586,19 +594,17 @@ namespace X3_Script_Editor
 										if (searchUp)
 											ops |= RichTextBoxFinds.Reverse;
 
-										if (index < 0)
-											index = 0;
 										if (!searchUp)
 										{
 											if (index + textFind.Text.Length > page.EditBox.Text.Length)
-												index = 0;
+												break;
 											index = page.EditBox.Find(textFind.Text, index, ops);
 										}
 										else
 										{
 											if (index - textFind.Text.Length < 0)
-												index = page.EditBox.Text.Length - 1;
-											index = page.EditBox.Find(textFind.Text, index - textFind.Text.Length, ops);
+												break;
+											index = page.EditBox.Find(textFind.Text, 0, index, ops);
 										}
 										if (index == -1)
 											break;

@@ -21,20 +21,17 @@ namespace X3_Script_Editor
 
 		public string ApplyTo(string line)
 		{
-			string _tmp = line;
 			MatchCollection mc = _regex.Matches(line);
 
 			// Matches are processed from last to first, so each insert leaves earlier positions
-			// unchanged. LastIndexOf on the shrinking copy finds each match's start.
+			// unchanged and each match's own index still marks its start.
 			for (int i = mc.Count-1;i>=0;i--)
 			{
 				Match m = mc[i];
-				int start = _tmp.LastIndexOf(m.Value);
+				int start = m.Index;
 				int end = start + m.Value.Length;
 				line = line.Insert(end, _end);
 				line = line.Insert(start, _start);
-				_tmp = _tmp.Substring(0,start);
-					
 			}
 			return line;
 		}

@@ -1397,11 +1397,16 @@ namespace X3_Script_Editor
 		/// directory is empty.
 		/// </summary>
 		private bool SaveSettings(){
-			// Set first so that ClosingDown does not ask about unsaved settings when OK closes the
-			// form.
+			// X3AP is set up as an add-on on top of X3TC, as the dialog's own note says, so an
+			// X3AP path alone is refused before anything reaches the editor.
+			if (this.textX3APDirectory.Text != "" && this.textX3TCDirectory.Text == "")
+			{
+				MessageBox.Show(this, "To use X3AP files, you also need to set the path to X3TC", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				return false;
+			}
+			// Set before anything is applied so that ClosingDown does not ask about unsaved
+			// settings when OK closes the form.
 			saved = true;
-			// The directory and mod-file values are assigned to the editor before the X3AP check
-			// below, so they are already in the editor when that check returns false.
 			_editor.X3APDirectory = this.textX3APDirectory.Text;
 			_editor.X3APScriptsDirectory = this.textX3APScriptDirectory.Text;
 			_editor.X3TCDirectory = this.textX3TCDirectory.Text;
@@ -1414,13 +1419,6 @@ namespace X3_Script_Editor
 			_editor.X3ModFile = this.textX3modfile.Text;
 			_editor.X3TCModFile = this.textX3TCmodfile.Text;
 			_editor.X3APModFile = this.textX3APmodfile.Text;
-			// X3AP is set up as an add-on on top of X3TC, as the dialog's own note says, so an
-			// X3AP path alone is refused.
-			if (_editor.X3APDirectory != "" && _editor.X3TCDirectory == "")
-			{
-				MessageBox.Show(this, "To use X3AP files, you also need to set the path to X3TC", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-				return false;
-			}
 			_editor.SyntaxHighlighting = this.SyntaxHighlighting;
 			_editor.PostProcess = this.PostProcess;
 			_editor.MakeBackups = this.MakeBackups;
@@ -1437,9 +1435,9 @@ namespace X3_Script_Editor
 			{
 				RadioButton radio = radioGaGa[i] as RadioButton;
 				MenuItem item = editorLanguages[i] as MenuItem;
+				item.Checked = radio.Checked;
 				if (radio.Checked)
 				{
-					item.Checked = true;
 					_editor.Language = item.Text.Substring(0,2);
 				}
 			}
@@ -1482,9 +1480,9 @@ namespace X3_Script_Editor
 			{
 				RadioButton radio = radioGaGa[i] as RadioButton;
 				MenuItem item = editorLanguages[i] as MenuItem;
+				item.Checked = radio.Checked;
 				if (radio.Checked)
 				{
-					item.Checked = true;
 					if (!this.onStartup)
 						_editor.ChangeLanguage(item,e);
 				}
@@ -1579,6 +1577,9 @@ namespace X3_Script_Editor
 			{
 				Logger.LogError(ex,"Error while choosing font");
 				MessageBox.Show(this,"Cannot choose that font: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
+			finally
+			{
 				fd.Dispose();
 			}
 		}

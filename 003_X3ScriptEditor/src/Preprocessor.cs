@@ -113,7 +113,7 @@ namespace X3_Script_Editor
 					result += it + " = " + arr + "[" + var + "]\n";
 
 					// replace the original line with the preprocessed one
-					EditBox.Text = EditBox.Text.Replace(line, result);
+					ReplaceLine(EditBox, i, line, result);
 				}
 				else if (line.StartsWith("for "))
 				{
@@ -169,7 +169,7 @@ namespace X3_Script_Editor
 					}
 
 					// replace the original line with the preprocessed one
-					EditBox.Text = EditBox.Text.Replace(line, result);
+					ReplaceLine(EditBox, i, line, result);
 				}
 				// [>variable<] = {[>expression1<](, \n*[>expression<]{, }\n*)[>expressionn+1<]}
 				else if (line.StartsWith("dim"))
@@ -178,16 +178,23 @@ namespace X3_Script_Editor
 					string[] parts;
 					ArrayList items;
 
-					// A dim line without '=' or without an opening brace before the closing one
-					// throws here.
-					variable = line.Substring(0, line.IndexOf('='));
+					// A dim line without '=', a variable or a value is an error.
+					try
+					{
+						variable = line.Substring(0, line.IndexOf('='));
 
-					array = line.Substring(line.IndexOf('=') + 1).Trim();
+						array = line.Substring(line.IndexOf('=') + 1).Trim();
 
-					varName = variable.Substring(variable.IndexOf('$')).Trim();
+						varName = variable.Substring(variable.IndexOf('$')).Trim();
 
-					// Strips the first and last character, assumed to be the braces.
-					array = array.Substring(1, array.Length - 2).Trim();
+						// Strips the first and last character, assumed to be the braces.
+						array = array.Substring(1, array.Length - 2).Trim();
+					}
+					catch (Exception)
+					{
+						errors.Add("Preprocessor error - malformed array declaration on line " + (i + 1) + "\n");
+						continue;
+					}
 
 					parts = array.Split(new char[] { ',' });
 					items = new ArrayList();
@@ -220,13 +227,23 @@ namespace X3_Script_Editor
 						z++;
 					}
 
-					EditBox.Text = EditBox.Text.Replace(line, result);
+					ReplaceLine(EditBox, i, line, result);
 				}
 			}
 
 			CheckEndsWithReturn(EditBox);
 
 			return errors.Count == 0;
+		}
+
+		/// <summary>
+		/// Replaces the macro on line i only, so the same text inside another line stays.
+		/// </summary>
+		private static void ReplaceLine(ScriptingBox EditBox, int i, string line, string result)
+		{
+			string[] lines = EditBox.Lines;
+			lines[i] = lines[i].Replace(line, result);
+			EditBox.Text = string.Join("\n", lines);
 		}
 
 		/// <summary>
@@ -294,12 +311,13 @@ namespace X3_Script_Editor
 				}
 				else if (line.StartsWith("*- dim"))
 				{
-					string numberOf = line.Substring(line.IndexOf(":") + 1);
+					// The count follows the last ':', as an element may hold one too.
+					string numberOf = line.Substring(line.LastIndexOf(":") + 1);
 					int num;
 					try
 					{
 						num = int.Parse(numberOf);
-						results.Add(line.Substring(3, line.IndexOf(":") - 3));
+						results.Add(line.Substring(3, line.LastIndexOf(":") - 3));
 						// Skips the alloc line, num element lines and the blank line.
 						i += num + 2; // to skip a blank line
 						continue;

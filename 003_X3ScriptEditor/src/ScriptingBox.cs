@@ -178,9 +178,8 @@ namespace X3_Script_Editor
                 return;
             }
 
-            // The check uses the current caret, not the stored one. A stored position past the end
-            // of the text is therefore not clamped here.
-            if (this.SelectionStart < this.Text.Length)
+            // A stored position past the end of the text puts the caret at the end.
+            if (this._storedCursorPos < this.Text.Length)
             {
                 this.SelectionStart = this._storedCursorPos;
             }
@@ -451,6 +450,9 @@ namespace X3_Script_Editor
                 // empty line? use extra '\par'
                 if (line.Length == 0)
                 {
+                    // an error on an empty line is used up here, so later error lines still match
+                    if (errorLines.Count > 0 && n + 1 == Int32.Parse(errorLines[0] as String))
+                        errorLines.RemoveAt(0);
                     if (n++ != (lines.Length - 1))
                     {
                         builder.Append(@"\par ");

@@ -198,7 +198,10 @@ namespace X3_Script_Editor
 							results += "\n";
 						}
 						else
+						{
+							results += "Error during comparison\n";
 							errorCount++;
+						}
 					}
 					catch (XSE_FileReadErrorException ex)
 					{

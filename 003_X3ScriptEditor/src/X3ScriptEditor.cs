@@ -196,9 +196,9 @@ namespace X3_Script_Editor
 								{
 									System.Console.Out.WriteLine(line);
 								}
-								bool match = true;
+								bool match = textRep.Count == recompText.Count;
 								//check it matches the source
-								for (int recomplines = 0; recomplines < textRep.Count; recomplines++)
+								for (int recomplines = 0; recomplines < textRep.Count && recomplines < recompText.Count; recomplines++)
 								{
 									//check
 									string sourceLine = textRep[recomplines] as string;
@@ -211,13 +211,15 @@ namespace X3_Script_Editor
 								{
 									System.Console.Out.WriteLine("Does not match!");
 									errorcount++;
+									if (firsterror == "None")
+										firsterror = filename;
 
 									// Each mismatch overwrites output.txt, so only the latest
 									// mismatched script is kept, and the run pauses for Enter.
 									StreamWriter errorOut = new StreamWriter("output.txt", false);
 									
 									//write the original and recompiled text side by side (if possible)
-									for (int recomplines = 0; recomplines < recompText.Count; recomplines++)
+									for (int recomplines = 0; recomplines < recompText.Count && recomplines < textRep.Count; recomplines++)
 									{
 										errorOut.WriteLine(textRep[recomplines] as string);
 										errorOut.WriteLine(recompText[recomplines] as string);

@@ -133,7 +133,7 @@ namespace X3_Script_Editor
 			SetScrollBarPosition(_storedScrollPos);
 			if (resetPos)
 			{
-				if (SelectionStart < Text.Length)
+				if (_storedCursorPos < Text.Length)
 					SelectionStart = _storedCursorPos;
 				else
 					SelectionStart = Text.Length;
@@ -245,6 +245,9 @@ namespace X3_Script_Editor
 
 				if (s.Length == 0)
 				{
+					// an error on an empty line is used up here, so later error lines still match
+					if (errorLines.Count > 0 && count + 1 == Int32.Parse(errorLines[0] as string))
+						errorLines.RemoveAt(0);
 					if (count++ != lines.Length-1) b.Append(@"\par ");
 					continue;
 				}
