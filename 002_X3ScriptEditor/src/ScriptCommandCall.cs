@@ -185,16 +185,17 @@ namespace X3_Script_Editor
 			for (int i = 0; i < _actualParams.Count; i++)
 			{
 				Parameter p = _actualParams[i] as Parameter;
+				string value = p.outputToText(_xdata).Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
 				if (_formalParams.Count > i)
 				{
 					ScriptArgument sa = _formalParams[i] as ScriptArgument;
 					// The marked-up form labels arguments by Description, where plain text uses
 					// Name.
-					retStr = retStr + " " + sa.Description + "=</text><var>" + p.outputToText(_xdata).Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</var><text> ";
+					retStr = retStr + " " + sa.Description + "=</text><var>" + value + "</var><text> ";
 				}
 				else
 				{
-					retStr = retStr + " arg" + i.ToString() + "=</text><var>" + p.outputToText(_xdata).Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</var><text> ";
+					retStr = retStr + " arg" + i.ToString() + "=</text><var>" + value + "</var><text> ";
 				}
 			}
 			// Runs after substitution, so arrows inside substituted values are wrapped as well.
