@@ -242,7 +242,7 @@ public class Compiler
                 JumpPoint jmp = null;
                 if (cmd.RetVar != null && cmd.RetVar.Type == Parameter.ParamType.JumpPoint)
                     jmp = cmd.RetVar as JumpPoint;
-                  else if (cmd.CommandCode == "3") {
+                  else if (cmd.CommandCode == ScriptCommandHidden.CMD_COMMENTED_COMMAND) {
                     ScriptCommand c = (cmd as ScriptCommandHidden).CommentedCommand;
                     if (c != null && c.RetVar != null && c.RetVar.Type == Parameter.ParamType.JumpPoint) {
                         JumpPoint j = c.RetVar as JumpPoint;
@@ -380,7 +380,7 @@ public class Compiler
                     }
 
                     jmp.JumpData = unchecked((long)op);
-                } else if (cmd.CommandCode == "4") {
+                } else if (cmd.CommandCode == ScriptCommandHidden.CMD_END) {
                     // end
                     if (whileStack.Count == 0)
                         throw new XSE_ParseException("Error during jump finalising - 'end' detected with no corresponding while/if.", (cmd.LineNumber - adjustment - 1));
@@ -452,7 +452,7 @@ public class Compiler
                         jmp2.JumpDestination = (adjustedLineCount);
                         jmp2.JumpData |= (uint)(adjustedLineCount << 8);
                     }
-                } else if (cmd.CommandCode == "5") {
+                } else if (cmd.CommandCode == ScriptCommandHidden.CMD_ELSE) {
                     // else
                     if (whileStack.Count == 0)
                         throw new XSE_ParseException("Error during jump finalising - 'else' detected with no corresponding if.", (cmd.LineNumber - adjustment - 1));
@@ -475,7 +475,7 @@ public class Compiler
                     jmp2.JumpDestination = (adjustedLineCount + 1);
                     jmp2.JumpData |= (uint)((adjustedLineCount + 1) << 8);
                     cmd.AdjustedLineNumber += 1;
-                } else if (cmd.CommandCode == "6") {
+                } else if (cmd.CommandCode == ScriptCommandHidden.CMD_CONTINUE) {
                     // continue
                     if (whileStack.Count == 0)
                         throw new XSE_ParseException("Error during jump finalising - 'continue' detected with no corresponding while.", (cmd.LineNumber - adjustment - 1));
@@ -491,7 +491,7 @@ public class Compiler
                     _script.Commands.Insert(lineNumber, cmd2);
 
                     cmd.AdjustedLineNumber += 1;
-                } else if (cmd.CommandCode == "7") {
+                } else if (cmd.CommandCode == ScriptCommandHidden.CMD_BREAK) {
                     // break
                     if (whileStack.Count == 0)
                         throw new XSE_ParseException("Error during jump finalising - 'break' detected with no corresponding while.", (cmd.LineNumber - adjustment - 1));
@@ -653,8 +653,8 @@ public class Compiler
                 } catch {
                     cmd = null;
                 }
-                // A command that comes back with code "2" is also kept as plain comment text.
-                if (cmd == null || cmd.CommandCode == "2") {           // no code found - must be comment
+                // A command that comes back as a null-op is also kept as plain comment text.
+                if (cmd == null || cmd.CommandCode == ScriptCommandHidden.CMD_NULLOP) {           // no code found - must be comment
                     ScriptCommandHidden cmd2 = new ScriptCommandHidden(ScriptCommandHidden.CMD_COMMENT, _xdata);
                     cmd2.addParameterFromCodearray(new Placeholder(Placeholder.PlaceholderType.Comment, comment));
 
@@ -699,7 +699,7 @@ public class Compiler
         } else if (cmdString == "end") {
             // end, else, continue and break are hidden markers. finaliseJumps replaces their
             // effect with inserted jumps.
-            ScriptCommand cmd = new ScriptCommandHidden("4", _xdata);
+            ScriptCommand cmd = new ScriptCommandHidden(ScriptCommandHidden.CMD_END, _xdata);
             return cmd;
         } else if (cmdString.StartsWith("gosub")) {
             ScriptCommand cmd = new ScriptCommand("1167", _xdata);
@@ -707,13 +707,13 @@ public class Compiler
             cmd.addParameterFromCodearray(new Label(parts[1], -1));
             return cmd;
         } else if (cmdString == "else") {
-            ScriptCommand cmd = new ScriptCommandHidden("5", _xdata);
+            ScriptCommand cmd = new ScriptCommandHidden(ScriptCommandHidden.CMD_ELSE, _xdata);
             return cmd;
         } else if (cmdString == "continue") {
-            ScriptCommand cmd = new ScriptCommandHidden("6", _xdata);
+            ScriptCommand cmd = new ScriptCommandHidden(ScriptCommandHidden.CMD_CONTINUE, _xdata);
             return cmd;
         } else if (cmdString == "break") {
-            ScriptCommand cmd = new ScriptCommandHidden("7", _xdata);
+            ScriptCommand cmd = new ScriptCommandHidden(ScriptCommandHidden.CMD_BREAK, _xdata);
             return cmd;
         }
 

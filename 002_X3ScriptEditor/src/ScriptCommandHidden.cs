@@ -82,9 +82,8 @@ namespace X3_Script_Editor
 
         public override string outputToText()
         {
-            // "3" equals CMD_COMMENTED_COMMAND; this branch needs CommentedCommand set, or it
-            // throws NullReferenceException.
-            if (_cmdID == "3") // comment command
+            // This branch needs CommentedCommand set, or it throws NullReferenceException.
+            if (_cmdID == CMD_COMMENTED_COMMAND) // comment command
                 return "* " + _commentedCommand.outputToText().Trim();
             if (_cmdID == CMD_COMMENT) // comment
             {
@@ -100,7 +99,7 @@ namespace X3_Script_Editor
 
         public override string outputToXMLText()
         {
-            if (_cmdID == "3") // comment command
+            if (_cmdID == CMD_COMMENTED_COMMAND) // comment command
                 return "<comment>* " + _commentedCommand.outputToXMLText() + "</comment>";
             if (_cmdID == CMD_COMMENT) // comment
             {
