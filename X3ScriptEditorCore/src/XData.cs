@@ -1589,9 +1589,7 @@ namespace X3_Script_Editor
                             int id = x + y;
                             // Only this overlay strips parenthesised notes from sector names
                             // before storing them.
-                            string abc = stripXmlComment(textNode.InnerText);
-                            string abcd = removeXMLrefsFromString(abc);
-                            _sectorNames[id.ToString()] = abcd;
+                            _sectorNames[id.ToString()] = removeXMLrefsFromString(stripXmlComment(textNode.InnerText));
                             _conflicts.AddItem(_languagePrefix + "0001", "7 - Sector Names", textNode.Attributes["id"].Value, removeBrackets(removeXMLrefsFromString(textNode.InnerText)));
                         }
                     }
@@ -1741,11 +1739,10 @@ namespace X3_Script_Editor
                         {
                             if (textNode.Attributes != null && textNode.Attributes["id"] != null)
                             {
-                                string vv = "";
+                                string s = "";
                                 try
                                 {
-                                    vv = textNode.Attributes["id"].Value;
-                                    string s = vv;
+                                    s = textNode.Attributes["id"].Value;
                                     string sx = s.Substring(3, 2);
                                     string sy = s.Substring(5, 2);
                                     int x = int.Parse(sx) - 1;
@@ -1757,7 +1754,7 @@ namespace X3_Script_Editor
                                 }
                                 catch (Exception e)
                                 {
-                                    _warnings.Add("Error while reading sector names from " + realFileName + " - skipped sector with ID " + vv + ". Sector ID should be in format 102yyxx.");
+                                    _warnings.Add("Error while reading sector names from " + realFileName + " - skipped sector with ID " + s + ". Sector ID should be in format 102yyxx.");
                                     Logger.LogError(e, "Error while loading sectors from " + realFileName);
                                 }
                             }
